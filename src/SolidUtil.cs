@@ -97,7 +97,7 @@ namespace VELROLIO.Utils
             foreach (GeometryObject geometryObject in geomteryElement)
             {
                 GeometryInstance geometryIns = geometryObject as GeometryInstance;
-                if (geometryIns != null)
+                if (geometryIns != null && resultSolid == null)
                 {
                     GeometryElement instanceGeomtery = geometryIns.GetInstanceGeometry();
 
