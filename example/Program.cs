@@ -30,7 +30,7 @@ namespace VELROLIO.Utils.Example
             doc.AddElement(new BasePoint
             {
                 Category = BuiltInCategory.OST_ProjectBasePoint,
-                BoundingBox = new BoundingBoxXYZ { Min = ZFun.MMToFeet(new XYZ(10, 20, 0)) }
+                Position = ZFun.MMToFeet(new XYZ(10, 20, 0))
             });
 
             Transaction tran = new Transaction(doc, "VELROLIO example");

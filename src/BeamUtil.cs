@@ -22,7 +22,7 @@ namespace VELROLIO.Utils
             Solid solid = SolidUtil.GetElementSolid(beam);
             if (solid != null)
             {
-                foreach (PlanarFace eachFace in solid.Faces)
+                foreach (Face eachFace in solid.Faces)
                 {
                     IntersectionResultArray resultArray;
                     SetComparisonResult result = eachFace.Intersect(lc.Curve, out resultArray);

@@ -9,7 +9,8 @@ namespace VELROLIO.Utils
     {
         /// <summary>
         /// Does nothing unless tran has been started. Each floor is deleted and rebuilt,
-        /// non-structural, from its top-face outline with the same type and level.
+        /// non-structural, from its top-face outline with the same type and level, and its
+        /// openings are cut again.
         /// </summary>
         public static void ReCreateFloor(Document doc, List<Floor> floors, Transaction tran)
         {
@@ -23,6 +24,11 @@ namespace VELROLIO.Utils
                 // 获取楼板的边界线框
                 CurveArray profile = GetFloorBoundaryPolygons(floor);
 
+                // 获取楼板的洞口
+                // The openings are the top face's inner loops, which run clockwise.
+                List<CurveLoop> openings = SolidUtil.GetTopFace(SolidUtil.GetElementSolid(floor)).GetEdgesAsCurveLoops()
+                    .Where(l => !l.IsCounterclockwise(XYZ.BasisZ)).ToList();
+
                 // 获取楼板的类型
                 FloorType floorType = floor.FloorType;
 
@@ -32,9 +38,20 @@ namespace VELROLIO.Utils
                 // 删除原始楼板
                 doc.Delete(floor.Id);
 
-                // Profile, type and level are read before the delete, because the deleted floor
-                // can no longer be read.
+                // Profile, openings, type and level are read before the delete, because the
+                // deleted floor can no longer be read.
                 Floor newFloor = doc.Create.NewFloor(profile, floorType, level, false);
+
+                // 重建洞口
+                foreach (CurveLoop opening in openings)
+                {
+                    CurveArray openingProfile = new CurveArray();
+                    foreach (Curve curve in opening)
+                    {
+                        openingProfile.Append(curve);
+                    }
+                    doc.Create.NewOpening(newFloor, openingProfile, false);
+                }
             }            
         }
 
@@ -58,9 +75,9 @@ namespace VELROLIO.Utils
             }
             // 获取楼板顶面的boundary的线
             CurveArray loops = new CurveArray();
-            // Only the first solid's top face is used. All of its loops, including any openings,
-            // are flattened into one curve array.
-            foreach (CurveLoop curveLoop in faces.FirstOrDefault().GetEdgesAsCurveLoops())
+            // Only the first solid's top face is used, and only its outer loop, which runs
+            // counterclockwise; the openings are left out.
+            foreach (CurveLoop curveLoop in faces.FirstOrDefault().GetEdgesAsCurveLoops().Where(l => l.IsCounterclockwise(XYZ.BasisZ)))
             {
                 foreach (Curve curve in curveLoop)
                 {

@@ -29,7 +29,7 @@ namespace VELROLIO.Utils
                         TextBox tb = item as TextBox;
                         string name = tb.Name;
                         string text = tb.Text;
-                        dictionary.Add(name, text);
+                        dictionary[name] = text;
                     }
                     else if (item is Grid)
                     {

@@ -9,13 +9,15 @@ namespace VELROLIO.Utils.Tests
 {
     public class RevitHelpersTests
     {
-        private static FamilyInstance Beam(Document doc)
+        private static FamilyInstance Beam(Document doc, params Face[] curvedFaces)
         {
             FamilyInstance beam = doc.AddElement(new FamilyInstance
             {
                 Location = new LocationCurve { Curve = Line.CreateBound(new XYZ(-1, 0.5, 0.5), new XYZ(11, 0.5, 0.5)) }
             });
-            beam.Geometry.Add(Box(10, 1, 1));
+            Solid solid = Box(10, 1, 1);
+            solid.Faces.AddRange(curvedFaces);
+            beam.Geometry.Add(solid);
             return beam;
         }
 
@@ -23,10 +25,10 @@ namespace VELROLIO.Utils.Tests
         public void RecreateBeams_SetsTheLineWhereItMeetsTheSolid()
         {
             Document doc = new Document();
-            FamilyInstance beam = Beam(doc);
-            BeamUtil.RecreateBeams(new List<FamilyInstance> { beam }, Started(doc));
-            Curve line = ((LocationCurve)beam.Location).Curve;
-            Assert.Equal(new[] { "(0, 0.5, 0.5)", "(10, 0.5, 0.5)" }, new[] { line.GetEndPoint(0).ToString(), line.GetEndPoint(1).ToString() }.OrderBy(s => s));
+            FamilyInstance beam = Beam(doc), filleted = Beam(doc, new CylindricalFace(new XYZ(0, 0.1, 0.1), new XYZ(10, 0, 0), 0.05));
+            BeamUtil.RecreateBeams(new List<FamilyInstance> { beam, filleted }, Started(doc));
+            foreach (Curve line in new[] { beam, filleted }.Select(b => ((LocationCurve)b.Location).Curve))
+                Assert.Equal(new[] { "(0, 0.5, 0.5)", "(10, 0.5, 0.5)" }, new[] { line.GetEndPoint(0).ToString(), line.GetEndPoint(1).ToString() }.OrderBy(s => s));
         }
 
         [Fact]
@@ -67,7 +69,19 @@ namespace VELROLIO.Utils.Tests
             Assert.False(rebuilt.Structural);
             Assert.Equal(outline, Points(FloorUtil.GetFloorBoundaryPolygons(rebuilt)));
             Assert.Equal(4, All<ModelLine>(doc).Count);
+
+            Document holedDoc = new Document();
+            Transaction holedTran = Started(holedDoc);
+            Floor holed = NewFloor(holedDoc);
+            holedDoc.Create.NewOpening(holed, Outline(Rectangle(2, 2, 3).Select(p => p + new XYZ(2, 2, 0)).ToList()), false);
+            string loops = TopLoops(holed);
+            FloorUtil.ReCreateFloor(holedDoc, new List<Floor> { holed }, holedTran);
+            Assert.Equal(loops, TopLoops(Assert.Single(All<Floor>(holedDoc))));
+            Assert.Equal(2, loops.Split('|').Length);
         }
+
+        private static string TopLoops(Floor floor) =>
+            string.Join(" | ", SolidUtil.GetTopFace(SolidUtil.GetElementSolid(floor)).GetEdgesAsCurveLoops().Select(Points));
 
         [Fact]
         public void GetFloorBoundaryPolygons_GivesTheTopFaceCurves()
@@ -91,13 +105,13 @@ namespace VELROLIO.Utils.Tests
         }
 
         [Fact]
-        public void GetBasePoint_GivesTheMinCornerOfTheProjectBasePoint()
+        public void GetBasePoint_GivesThePositionOfTheProjectBasePoint()
         {
             Document doc = new Document();
-            doc.AddElement(new FamilyInstance { Category = BuiltInCategory.OST_StructuralFraming, BoundingBox = new BoundingBoxXYZ { Min = XYZ.Zero } });
-            XYZ min = new XYZ(1, 2, 3);
-            doc.AddElement(new BasePoint { Category = BuiltInCategory.OST_ProjectBasePoint, BoundingBox = new BoundingBoxXYZ { Min = min } });
-            Assert.Same(min, PointUtil.GetBasePoint(new UIDocument(doc)));
+            doc.AddElement(new BasePoint { Category = BuiltInCategory.OST_StructuralFraming, Position = XYZ.Zero });
+            XYZ position = new XYZ(1, 2, 3);
+            doc.AddElement(new BasePoint { Category = BuiltInCategory.OST_ProjectBasePoint, Position = position });
+            Assert.Same(position, PointUtil.GetBasePoint(new UIDocument(doc)));
         }
 
         [Fact]

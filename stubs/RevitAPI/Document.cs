@@ -28,10 +28,8 @@ namespace Autodesk.Revit.DB
         public BuiltInCategory Category { get; set; }
         public Location Location { get; set; }
         public GeometryElement Geometry { get; set; } = new GeometryElement();
-        public BoundingBoxXYZ BoundingBox { get; set; }
 
         public GeometryElement get_Geometry(Options options) => Geometry;
-        public BoundingBoxXYZ get_BoundingBox(View view) => BoundingBox;
     }
 
     public class Location { }
@@ -43,9 +41,13 @@ namespace Autodesk.Revit.DB
 
     public class FamilyInstance : Element { }
     public class Level : Element { }
-    public class BasePoint : Element { }
-    public class View : Element { }
+    public class Opening : Element { }
     public class ElementSet { }
+
+    public class BasePoint : Element
+    {
+        public XYZ Position { get; set; }
+    }
 
     public class FloorType : Element
     {
@@ -57,6 +59,11 @@ namespace Autodesk.Revit.DB
         public FloorType FloorType { get; set; }
         public ElementId LevelId { get; set; }
         public bool Structural { get; set; }
+        internal List<XYZ> Outline;
+        internal readonly List<IList<XYZ>> Openings = new List<IList<XYZ>>();
+
+        internal void Build() =>
+            Geometry = new GeometryElement { Solid.CreatePrism(Outline, new XYZ(0, 0, -FloorType.Thickness), Openings.ToArray()) };
     }
 
     public class SketchPlane : Element
@@ -87,7 +94,6 @@ namespace Autodesk.Revit.DB
         public Document() { Create = new Creation.Document(this); }
 
         public Creation.Document Create { get; }
-        public View ActiveView { get; set; }
 
         /// <summary>For laying out a model: what real Revit would load from a file.</summary>
         public T AddElement<T>(T element) where T : Element
@@ -259,17 +265,33 @@ namespace Autodesk.Revit.Creation
             return document.AddElement(modelCurve);
         }
 
-        /// <summary>The floor's slab hangs below the profile by its type's thickness; its sketch goes with it.</summary>
+        /// <summary>
+        /// The floor's slab hangs below the profile, one closed loop, by its type's thickness; its
+        /// sketch goes with it.
+        /// </summary>
         public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural)
         {
+            if (profile.Where((c, i) => !c.GetEndPoint(1).IsAlmostEqualTo(profile[(i + 1) % profile.Count].GetEndPoint(0))).Any())
+                throw new ArgumentException("The curves in the profile do not form one closed loop.", nameof(profile));
             Floor floor = document.AddElement(new Floor { Category = BuiltInCategory.OST_Floors, FloorType = floorType, LevelId = level.Id, Structural = structural });
-            List<XYZ> outline = profile.Select(c => c.GetEndPoint(0)).ToList();
-            floor.Geometry.Add(Solid.CreatePrism(outline, new XYZ(0, 0, -floorType.Thickness)));
-            SketchPlane sketch = SketchPlane.Create(document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, outline[0]));
+            floor.Outline = profile.Select(c => c.GetEndPoint(0)).ToList();
+            floor.Build();
+            SketchPlane sketch = SketchPlane.Create(document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, floor.Outline[0]));
             floor.Dependents.Add(sketch.Id);
             foreach (Curve curve in profile)
                 sketch.Dependents.Add(NewModelCurve(curve, sketch).Id);
             return floor;
+        }
+
+        /// <summary>Cuts the profile, one closed loop, through the floor; the opening goes when the floor does.</summary>
+        public Opening NewOpening(Element hostElement, CurveArray profile, bool bPerpendicularFace)
+        {
+            Floor floor = (Floor)hostElement;
+            floor.Openings.Add(profile.Select(c => c.GetEndPoint(0)).ToList());
+            floor.Build();
+            Opening opening = document.AddElement(new Opening());
+            floor.Dependents.Add(opening.Id);
+            return opening;
         }
     }
 }

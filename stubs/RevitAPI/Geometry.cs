@@ -54,11 +54,6 @@ namespace Autodesk.Revit.DB
         public bool ComputeReferences { get; set; }
     }
 
-    public class BoundingBoxXYZ
-    {
-        public XYZ Min { get; set; }
-    }
-
     public abstract class Curve : GeometryObject
     {
         public abstract XYZ GetEndPoint(int index);
@@ -75,7 +70,10 @@ namespace Autodesk.Revit.DB
         public XYZ Direction => (end - start).Normalize();
     }
 
-    public class CurveLoop : List<Curve> { }
+    public class CurveLoop : List<Curve>
+    {
+        public bool IsCounterclockwise(XYZ normal) => PlanarFace.Newell(this.Select(c => c.GetEndPoint(0)).ToList()).DotProduct(normal) > 0;
+    }
 
     public class CurveArray : List<Curve>
     {
@@ -117,6 +115,9 @@ namespace Autodesk.Revit.DB
     public abstract class Face : GeometryObject
     {
         public abstract IList<CurveLoop> GetEdgesAsCurveLoops();
+
+        /// <summary>Where the bounded curve's straight chord crosses the face.</summary>
+        public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
     }
 
     public class FaceArray : List<Face>
@@ -124,44 +125,59 @@ namespace Autodesk.Revit.DB
         public int Size => Count;
     }
 
-    /// <summary>A flat face bounded by one polygon; its normal follows the right-hand rule.</summary>
+    /// <summary>
+    /// A flat face bounded by one polygon, with any holes in it; its normal follows the right-hand
+    /// rule round the outer polygon, and the holes run the other way.
+    /// </summary>
     public class PlanarFace : Face
     {
-        private readonly List<XYZ> points;
+        private readonly List<List<XYZ>> loops;
 
-        public PlanarFace(IList<XYZ> polygon)
+        public PlanarFace(IList<XYZ> polygon, params IList<XYZ>[] holes)
         {
-            points = polygon.ToList();
-            FaceNormal = Newell(points).Normalize();
+            FaceNormal = Newell(polygon).Normalize();
+            loops = new[] { polygon }.Concat(holes).Select(l => l.ToList()).ToList();
+            foreach (List<XYZ> hole in loops.Skip(1))
+                if (Newell(hole).DotProduct(FaceNormal) > 0) hole.Reverse();
         }
 
         public XYZ FaceNormal { get; }
-        public XYZ Origin => points[0];
-        internal double Area => Newell(points).GetLength() / 2;
+        public XYZ Origin => loops[0][0];
+        internal double Area => loops.Sum(l => Newell(l).DotProduct(FaceNormal)) / 2;
 
-        private IEnumerable<Line> Lines => points.Select((p, i) => Line.CreateBound(p, points[(i + 1) % points.Count]));
+        private IEnumerable<List<Line>> Lines =>
+            loops.Select(points => points.Select((p, i) => Line.CreateBound(p, points[(i + 1) % points.Count])).ToList());
 
         public EdgeArrayArray EdgeLoops
         {
             get
             {
-                EdgeArray loop = new EdgeArray();
-                loop.AddRange(Lines.Select(l => new Edge(l)));
-                return new EdgeArrayArray { loop };
+                EdgeArrayArray edgeLoops = new EdgeArrayArray();
+                foreach (List<Line> lines in Lines)
+                {
+                    EdgeArray loop = new EdgeArray();
+                    loop.AddRange(lines.Select(l => new Edge(l)));
+                    edgeLoops.Add(loop);
+                }
+                return edgeLoops;
             }
         }
 
         public override IList<CurveLoop> GetEdgesAsCurveLoops()
         {
-            CurveLoop loop = new CurveLoop();
-            loop.AddRange(Lines);
-            return new List<CurveLoop> { loop };
+            List<CurveLoop> curveLoops = new List<CurveLoop>();
+            foreach (List<Line> lines in Lines)
+            {
+                CurveLoop loop = new CurveLoop();
+                loop.AddRange(lines);
+                curveLoops.Add(loop);
+            }
+            return curveLoops;
         }
 
         public Surface GetSurface() => Plane.CreateByNormalAndOrigin(FaceNormal, Origin);
 
-        /// <summary>Where the bounded curve's straight chord crosses the inside of the face.</summary>
-        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
             results = new IntersectionResultArray();
             XYZ p = curve.GetEndPoint(0), d = curve.GetEndPoint(1) - p;
@@ -174,24 +190,53 @@ namespace Autodesk.Revit.DB
             return SetComparisonResult.Overlap;
         }
 
-        // Ray casting in the coordinate plane onto which the face projects largest.
+        // Ray casting over all loops in the coordinate plane onto which the face projects largest.
         private bool Contains(XYZ q)
         {
             double[] n = { Math.Abs(FaceNormal.X), Math.Abs(FaceNormal.Y), Math.Abs(FaceNormal.Z) };
             int drop = Array.IndexOf(n, n.Max());
             Func<XYZ, double> u = v => drop == 0 ? v.Y : v.X, w = v => drop == 2 ? v.Y : v.Z;
             bool inside = false;
-            for (int i = 0, j = points.Count - 1; i < points.Count; j = i++)
-            {
-                XYZ a = points[i], b = points[j];
-                if ((w(a) > w(q)) != (w(b) > w(q)) && u(q) < (u(b) - u(a)) * (w(q) - w(a)) / (w(b) - w(a)) + u(a))
-                    inside = !inside;
-            }
+            foreach (List<XYZ> points in loops)
+                for (int i = 0, j = points.Count - 1; i < points.Count; j = i++)
+                {
+                    XYZ a = points[i], b = points[j];
+                    if ((w(a) > w(q)) != (w(b) > w(q)) && u(q) < (u(b) - u(a)) * (w(q) - w(a)) / (w(b) - w(a)) + u(a))
+                        inside = !inside;
+                }
             return inside;
         }
 
         internal static XYZ Newell(IList<XYZ> ring) =>
             ring.Select((p, i) => p.CrossProduct(ring[(i + 1) % ring.Count])).Aggregate(XYZ.Zero, (s, c) => s + c);
+    }
+
+    /// <summary>The side of a round cylinder, such as a fillet, whose axis runs from the origin along the axis vector.</summary>
+    public class CylindricalFace : Face
+    {
+        private readonly XYZ origin, axis;
+        private readonly double radius;
+
+        public CylindricalFace(XYZ origin, XYZ axis, double radius) { this.origin = origin; this.axis = axis; this.radius = radius; }
+
+        public override IList<CurveLoop> GetEdgesAsCurveLoops() => throw new NotSupportedException("The stand-in has no arcs for a cylinder's edges.");
+
+        public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = new IntersectionResultArray();
+            XYZ k = axis.Normalize(), p = curve.GetEndPoint(0), d = curve.GetEndPoint(1) - p;
+            XYZ w = (p - origin) - k.DotProduct(p - origin) * k, v = d - k.DotProduct(d) * k;
+            double a = v.DotProduct(v), b = 2 * w.DotProduct(v), disc = b * b - 4 * a * (w.DotProduct(w) - radius * radius);
+            if (a < 1e-12 || disc < 0) return SetComparisonResult.Disjoint;
+            foreach (double t in new[] { (-b - Math.Sqrt(disc)) / (2 * a), (-b + Math.Sqrt(disc)) / (2 * a) }.Distinct())
+            {
+                XYZ hit = p + t * d;
+                double height = k.DotProduct(hit - origin);
+                if (t >= -1e-9 && t <= 1 + 1e-9 && height >= -1e-9 && height <= axis.GetLength() + 1e-9)
+                    results.Add(new IntersectionResult { XYZPoint = hit });
+            }
+            return results.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
+        }
     }
 
     public class Solid : GeometryObject
@@ -207,21 +252,23 @@ namespace Autodesk.Revit.DB
         /// <summary>Divergence theorem over the outward planar faces.</summary>
         public double Volume => Faces.OfType<PlanarFace>().Sum(f => f.Origin.DotProduct(f.FaceNormal) * f.Area) / 3;
 
-        /// <summary>For laying out a model: the polygon swept along the extrusion vector.</summary>
-        public static Solid CreatePrism(IList<XYZ> outline, XYZ extrusion)
+        /// <summary>For laying out a model: the polygon, less any holes, swept along the extrusion vector.</summary>
+        public static Solid CreatePrism(IList<XYZ> outline, XYZ extrusion, params IList<XYZ>[] holes)
         {
             List<XYZ> ring = outline.ToList();
             if (PlanarFace.Newell(ring).DotProduct(extrusion) < 0) ring.Reverse();
             List<Face> faces = new List<Face>
             {
-                new PlanarFace(Enumerable.Reverse(ring).ToList()),
-                new PlanarFace(ring.Select(p => p + extrusion).ToList())
+                new PlanarFace(Enumerable.Reverse(ring).ToList(), holes),
+                new PlanarFace(ring.Select(p => p + extrusion).ToList(), holes.Select(h => h.Select(p => p + extrusion).ToList()).ToArray())
             };
-            for (int i = 0; i < ring.Count; i++)
-            {
-                XYZ a = ring[i], b = ring[(i + 1) % ring.Count];
-                faces.Add(new PlanarFace(new List<XYZ> { a, b, b + extrusion, a + extrusion }));
-            }
+            // Round the outline the sides face out; round a hole, run the other way, they face into it.
+            foreach (List<XYZ> loop in new[] { ring }.Concat(holes.Select(h => PlanarFace.Newell(h).DotProduct(extrusion) > 0 ? Enumerable.Reverse(h).ToList() : h.ToList())))
+                for (int i = 0; i < loop.Count; i++)
+                {
+                    XYZ a = loop[i], b = loop[(i + 1) % loop.Count];
+                    faces.Add(new PlanarFace(new List<XYZ> { a, b, b + extrusion, a + extrusion }));
+                }
             return new Solid(faces);
         }
     }
