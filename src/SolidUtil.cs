@@ -68,7 +68,6 @@ namespace VELROLIO.Utils
                 return;
             }
 
-            XYZ vec = (locationCurve.Curve as Line).Direction;
             XYZ origin = (locationCurve.Curve as Line).Origin;
 
             using (SubTransaction subTrans = new SubTransaction(doc))
@@ -89,19 +88,19 @@ namespace VELROLIO.Utils
         {
             Options opt = new Options();
             opt.ComputeReferences = true;
-            GeometryElement geomteryElement = element.get_Geometry(opt);
+            GeometryElement geometryElement = element.get_Geometry(opt);
 
             Solid resultSolid = null;
 
             //几何实例内部存在实际的geometryobject
-            foreach (GeometryObject geometryObject in geomteryElement)
+            foreach (GeometryObject geometryObject in geometryElement)
             {
                 GeometryInstance geometryIns = geometryObject as GeometryInstance;
                 if (geometryIns != null && resultSolid == null)
                 {
-                    GeometryElement instanceGeomtery = geometryIns.GetInstanceGeometry();
+                    GeometryElement instanceGeometry = geometryIns.GetInstanceGeometry();
 
-                    foreach (GeometryObject geomInsObj in instanceGeomtery)
+                    foreach (GeometryObject geomInsObj in instanceGeometry)
                     {
                         Solid solid = geomInsObj as Solid;
                         if (solid != null && solid.Faces.Size > 0 && solid.Volume > 0.0)
