@@ -38,7 +38,7 @@ namespace VELROLIO.Utils
             if (resultXyz.Count() == 2)
             {
                 Line newLine = Line.CreateBound(resultXyz[0], resultXyz[1]);
-                lc.Curve = (Curve)newLine;
+                lc.Curve = newLine;
             }
         }
 

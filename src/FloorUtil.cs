@@ -62,8 +62,8 @@ namespace VELROLIO.Utils
             // 创建一个 Options 对象
             Options options = new Options();
             // 获取楼板的几何对象
-            GeometryElement beamGeometryElement = floor.get_Geometry(options);
-            foreach (GeometryObject geometryObject in beamGeometryElement)
+            GeometryElement floorGeometryElement = floor.get_Geometry(options);
+            foreach (GeometryObject geometryObject in floorGeometryElement)
             {
                 // 检查几何对象是否为 Solid 类型
                 if (geometryObject is Solid solid )

@@ -9,9 +9,8 @@ namespace VELROLIO.Utils
         {
             BasePoint basePoint = new FilteredElementCollector(uiDoc.Document)
                 .OfCategory(BuiltInCategory.OST_ProjectBasePoint).FirstElement() as BasePoint;
-            XYZ xyz0= basePoint.Position;
             //这个xyz就是这个项目的基点
-            return xyz0;
+            return basePoint.Position;
         }
     }
 }
