@@ -19,7 +19,7 @@ namespace VELROLIO.Utils
         /// <returns></returns>
         public static Dictionary<string, string> GetTextBox(UIElementCollection uiControls)
         {
-            Dictionary<string, string> dictionary = new Dictionary<string, string>(); ;
+            Dictionary<string, string> dictionary = new Dictionary<string, string>();
             try
             {
                 foreach (var item in uiControls)
@@ -85,17 +85,17 @@ namespace VELROLIO.Utils
             Document doc = elem.Document;
             XYZ dirVec = line.GetEndPoint(1).Subtract(line.GetEndPoint(0)).Normalize();
             XYZ center = line.GetEndPoint(0).Add(line.GetEndPoint(1)).Divide(2);
-            double crossYNum = dirVec.DotProduct(XYZ.BasisY);
-            double crossXNum = dirVec.DotProduct(XYZ.BasisX);
+            double dotYNum = dirVec.DotProduct(XYZ.BasisY);
+            double dotXNum = dirVec.DotProduct(XYZ.BasisX);
             double angle = 0;
             double tol = 0.0001;
-            if (Math.Abs(crossYNum) < tol)
+            if (Math.Abs(dotYNum) < tol)
             {
                 XYZ transfDir = (dirVec.X < 0) ? dirVec.Negate() : dirVec;
                 angle = Math.Asin(-transfDir.Y);
 
             }
-            if (Math.Abs(crossXNum) < tol)
+            if (Math.Abs(dotXNum) < tol)
             {
                 XYZ transfDir = (dirVec.Y < 0) ? dirVec.Negate() : dirVec;
                 angle = Math.Asin(transfDir.X);
@@ -115,9 +115,9 @@ namespace VELROLIO.Utils
         /// <param name="basePoint">基础点</param>
         public static (bool flag, XYZ fixXYZ) CheckFix(Line line, Int16 round = 5, XYZ basePoint = null)
         {
-            XYZ fixXYZ = Round(line.GetEndPoint(0), round, basePoint) - line.GetEndPoint(0);
-            XYZ fixXYZ1 = Util.IsZero(line.Direction.Y, (1e-07) / 100) ? (fixXYZ.Y * XYZ.BasisY) : (fixXYZ.X * XYZ.BasisX);
-            return (!fixXYZ1.IsAlmostEqualTo(XYZ.Zero), fixXYZ1);
+            XYZ offset = Round(line.GetEndPoint(0), round, basePoint) - line.GetEndPoint(0);
+            XYZ fixXYZ = Util.IsZero(line.Direction.Y, (1e-07) / 100) ? (offset.Y * XYZ.BasisY) : (offset.X * XYZ.BasisX);
+            return (!fixXYZ.IsAlmostEqualTo(XYZ.Zero), fixXYZ);
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace VELROLIO.Utils
         /// <summary>
         /// 获取近似点位置
         /// </summary>
-        /// <param name="basePoint">基础点</param>
+        /// <param name="num">数值</param>
         /// <param name="round">单位精度</param>
         /// <returns></returns>
         public static int Round(double num, Int16 round)
@@ -238,9 +238,9 @@ namespace VELROLIO.Utils
         public static XYZ Round(XYZ inXYZ, Int16 round = 5, XYZ basePoint = null)
         {
             if (basePoint == null) basePoint = XYZ.Zero;
-            var xyz1 = FeetToMM(inXYZ.Subtract(basePoint));
-            var xyz2 = new XYZ(Round(xyz1.X, round), Round(xyz1.Y, round), Round(xyz1.Z, round));
-            return MMToFeet(xyz2) + (basePoint);
+            var offsetMM = FeetToMM(inXYZ.Subtract(basePoint));
+            var roundedMM = new XYZ(Round(offsetMM.X, round), Round(offsetMM.Y, round), Round(offsetMM.Z, round));
+            return MMToFeet(roundedMM) + basePoint;
         }
 
         /// <summary>
@@ -252,11 +252,9 @@ namespace VELROLIO.Utils
         /// <returns></returns>
         public static Line Round(Line line, Int16 round = 5, XYZ basePoint = null)
         {
-            XYZ end = line.GetEndPoint(0);
-            XYZ start = line.GetEndPoint(1);
-            XYZ end1 = Round(end, round, basePoint);
-            XYZ start1 = Round(start, round, basePoint);
-            return Line.CreateBound(end1, start1);
+            XYZ start = line.GetEndPoint(0);
+            XYZ end = line.GetEndPoint(1);
+            return Line.CreateBound(Round(start, round, basePoint), Round(end, round, basePoint));
         }
 
         /// <summary>
@@ -265,38 +263,34 @@ namespace VELROLIO.Utils
         /// <param name="point">毫米点</param>
         public static XYZ MMToFeet(XYZ point)
         {
-            XYZ xyz = new XYZ(MMToFeet(point.X), MMToFeet(point.Y), MMToFeet(point.Z));
-            return xyz;
+            return new XYZ(MMToFeet(point.X), MMToFeet(point.Y), MMToFeet(point.Z));
         }
 
         /// <summary>
         /// 毫米转英尺
         /// </summary>
-        /// <param name="point">毫米</param>
-        public static double MMToFeet(double metersNum)
+        /// <param name="mmNum">毫米</param>
+        public static double MMToFeet(double mmNum)
         {
-            double num = UnitUtils.Convert(metersNum, DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET);
-            return num;
+            return UnitUtils.Convert(mmNum, DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET);
         }
 
         /// <summary>
         /// 英尺转毫米
         /// </summary>
-        /// <param name="point">毫米点</param>
+        /// <param name="point">英尺点</param>
         public static XYZ FeetToMM(XYZ point)
         {
-            XYZ xyz = new XYZ(FeetToMM(point.X), FeetToMM(point.Y), FeetToMM(point.Z));
-            return xyz;
+            return new XYZ(FeetToMM(point.X), FeetToMM(point.Y), FeetToMM(point.Z));
         }
 
         /// <summary>
         /// 英尺转毫米
         /// </summary>
-        /// <param name="point">毫米点</param>
+        /// <param name="feetNum">英尺</param>
         public static double FeetToMM(double feetNum)
         {
-            double num = UnitUtils.Convert(feetNum, DisplayUnitType.DUT_DECIMAL_FEET, DisplayUnitType.DUT_MILLIMETERS);
-            return num;
+            return UnitUtils.Convert(feetNum, DisplayUnitType.DUT_DECIMAL_FEET, DisplayUnitType.DUT_MILLIMETERS);
         }
 
         public static XYZ RotateDirection(XYZ direction, double rotate, string face = "XY")
