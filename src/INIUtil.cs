@@ -21,7 +21,7 @@ namespace VELROLIO.Utils
 
         public INIUtil()
         {
-            this.filePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal).ToString() + "\\VELROLIO\\config.ini";
+            this.filePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\VELROLIO\\config.ini";
             string folder = Path.GetDirectoryName(filePath);
             if (!Directory.Exists(folder))
             {
@@ -29,8 +29,7 @@ namespace VELROLIO.Utils
             }
             if (!File.Exists(filePath))
             {
-                FileStream fs1 = File.Create(Path.Combine(this.filePath));
-                fs1.Close();
+                File.Create(this.filePath).Close();
             }
         }
 
@@ -44,15 +43,14 @@ namespace VELROLIO.Utils
             }
             if (!File.Exists(filePath))
             {
-                FileStream fs1 = File.Create(Path.Combine(this.filePath));
-                fs1.Close();
+                File.Create(this.filePath).Close();
             }
         }
 
         /// <summary>
         /// 写入INI文件
         /// </summary>
-        /// <param name="Section">段</param>
+        /// <param name="section">段</param>
         /// <param name="Key">键</param>
         /// <param name="Value">值</param>
         public void SetValue(string section, string Key, string Value)
@@ -63,13 +61,13 @@ namespace VELROLIO.Utils
         /// <summary>
         /// 读出INI文件
         /// </summary>
-        /// <param name="Section">段</param>
+        /// <param name="section">段</param>
         /// <param name="Key">键</param>
         /// <returns></returns>
         public string GetValue(string section, string Key)
         {
             StringBuilder sb = new StringBuilder(255);
-            int i = GetPrivateProfileString(section, Key, "", sb, 255, filePath);
+            GetPrivateProfileString(section, Key, "", sb, 255, filePath);
             return sb.ToString();
         }
     }
